@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// Death animation state: plays the death clip, changes gravity depending on tag, disables one
+/// collider, and destroys the object when the state ends.
+/// </summary>
+public class Death : StateMachineBehaviour
+{
+    private AudioClip temp;
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        temp = animator.GetComponent<EnemyTakeDamage>().death;
+        animator.GetComponent<EnemyTakeDamage>().PlaySound(temp);
+
+        // "Enemy" objects keep floating where they died; others stop their path movement and fall.
+        if (animator.CompareTag("Enemy"))
+            animator.GetComponent<Rigidbody2D>().gravityScale = 0;
+        else
+        {
+            animator.GetComponent<EnemyMoving>().speed = 0;
+            animator.GetComponent<Rigidbody2D>().gravityScale = 2;
+
+        }
+        CapsuleCollider2D capcol = animator.GetComponent<CapsuleCollider2D>();
+        CircleCollider2D cirden = animator.GetComponent<CircleCollider2D>();
+
+        // Only one collider is disabled; a capsule collider takes priority over a circle one.
+        if (capcol)
+            capcol.enabled = false;
+        else if (cirden)
+            cirden.enabled = false;
+    }
+
+    /// <summary>
+    /// The object is destroyed only when the animator leaves this state, so the death animation
+    /// must transition out.
+    /// </summary>
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateinfo, int layerindex)
+    {
+        Destroy(animator.gameObject);
+    }
+}
