@@ -43,10 +43,8 @@ public class Movement : MonoBehaviour
     float moveInput;
     public Rigidbody2D rb;
 
-    /// <summary>
-    /// Lowercase "start" is not a Unity message, so rb must be assigned in the inspector.
-    /// </summary>
-    void start()
+    // Start is called before the first frame update
+    void Start()
     {
         rb = GetComponent<Rigidbody2D>();
     }
