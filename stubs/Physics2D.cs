@@ -127,7 +127,7 @@ public static class Physics2D
         }
 
         var all = Colliders();
-        var now = new HashSet<(Collider2D, Collider2D)>();
+        var now = new List<(Collider2D, Collider2D)>();
         foreach (var a in all)
             foreach (var b in all)
                 if (a.id < b.id && (a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.Overlaps(b))
@@ -140,7 +140,7 @@ public static class Physics2D
         }
         foreach (var (a, b) in contacts.Where(p => !now.Contains(p)))
             Pair(a, b, "OnTriggerExit2D");
-        contacts = now;
+        contacts = new(now);
     }
 
     static void Pair(Collider2D a, Collider2D b, string message)

@@ -7,6 +7,9 @@ public class GameTests
     static GameObject player => GameObject.FindGameObjectWithTag("Player");
     static Rigidbody2D body => player.GetComponent<Rigidbody2D>();
     static int health => player.GetComponent<Vita>().health;
+    static GameObject walker => Game.Find("Walker");
+    static GameObject flyer => Game.Find("Flyer");
+    static int Potions => Engine.All<Pozione>().Count();
 
     static GameObject Level(float x = 0, float y = 0.5f)
     {
@@ -15,6 +18,25 @@ public class GameTests
         player.transform.position = new Vector3(x, y);
         Game.Run(2);
         return player;
+    }
+
+    /// <summary>Two swings, a cooldown apart, at the walker on its ledge.</summary>
+    static GameObject KillWalker()
+    {
+        Level(20, 2.5f);
+        Game.Run(1, KeyCode.Z);
+        Assert.Equal((2, "Attacking"), (walker.GetComponent<EnemyTakeDamage>().health, walker.GetComponent<Animator>().state.name));
+        Game.Run(25);
+        Game.Run(1, KeyCode.Z);
+        Game.Run(1);
+        return walker;
+    }
+
+    static GameObject Shoot(float x, float y)
+    {
+        var bullet = UnityEngine.Object.Instantiate(walker.GetComponent<EnemyShooting>().bullet, new Vector3(x, y), Quaternion.identity);
+        Game.Run(1);
+        return bullet;
     }
 
     [Fact]
@@ -62,5 +84,230 @@ public class GameTests
             new GameObject("Cage").AddComponent<BoxCollider2D>().transform.position = new Vector3(x + 0.5f, y + 0.5f);
         seeker.StartPath(new Vector3(-20, 5), new Vector3(30.5f, 10.5f), p => path = p);
         Assert.True(path.error);
+    }
+
+    [Fact]
+    public void JumpSetsTheUpwardSpeedAndTheAnimator()
+    {
+        Level();
+        var animator = player.GetComponent<Animator>();
+        Game.Run(1, KeyCode.Space);
+        Assert.True(body.velocity.y > 12 && animator.GetBool("is_jumping"));
+        Game.Run(10);
+        Assert.True(animator.GetBool("is_falling") && player.transform.position.y > 2);
+        Game.Run(60);
+        Assert.False(animator.GetBool("is_jumping") || animator.GetBool("is_falling"));
+    }
+
+    [Fact]
+    public void SwordHitsKnocksBackAndWaitsForItsCooldown()
+    {
+        Level();
+        flyer.transform.position = new Vector3(1, 0.5f);
+        Game.Run(1, KeyCode.Z);
+        Assert.Equal((1, 1, true), (flyer.GetComponent<EnemyTakeDamage>().health, player.GetComponent<Cinemachine.CinemachineImpulseSource>().impulses, flyer.GetComponent<Rigidbody2D>().velocity.x > 5));
+        Assert.Contains("attacco_spada", AudioSource.played);
+        AudioSource.played.Clear();
+        Game.Run(20, KeyCode.Z);
+        Assert.Empty(AudioSource.played);
+        Game.Run(6, KeyCode.Z);
+        Assert.NotEmpty(AudioSource.played);
+    }
+
+    [Fact]
+    public void SwordAimsByTheArrowsHeld()
+    {
+        foreach (var (keys, trigger) in new[] { (new[] { KeyCode.UpArrow }, "is_attacking_up"), (new[] { KeyCode.DownArrow }, "is_attacking_down"), (new[] { KeyCode.RightArrow, KeyCode.UpArrow }, "is_attacking_hor") })
+        {
+            Level();
+            flyer.transform.position = new Vector3(0, 1.7f);
+            Game.Run(1, keys.Append(KeyCode.Z).ToArray());
+            var animator = player.GetComponent<Animator>();
+            Assert.Equal(new[] { trigger }, new[] { "is_attacking_up", "is_attacking_down", "is_attacking_hor" }.Where(animator.GetBool));
+            Assert.Equal(trigger == "is_attacking_up" ? 1 : 2, flyer.GetComponent<EnemyTakeDamage>().health);
+        }
+    }
+
+    [Fact]
+    public void SpikesSendBackToTheCheckpointUntilHealthRunsOut()
+    {
+        Level();
+        Game.Run(20, KeyCode.RightArrow);
+        for (int lives = 1; lives >= 0; lives--)
+        {
+            player.transform.position = new Vector3(8, 0.5f);
+            Game.Run(2);
+            Assert.Equal((lives, 2f, true), (health, player.transform.position.x, AudioSource.played.Remove("morte")));
+        }
+        player.transform.position = new Vector3(8, 0.5f);
+        Game.Run(1);
+        Assert.Equal(("Scene_GameOver", false), (Engine.scene, AudioSource.played.Contains("morte")));
+    }
+
+    [Fact]
+    public void EnemyContactCostsHealthOncePerCooldown()
+    {
+        Level();
+        var hearts = Game.Find("Hearts").GetComponent<Animator>();
+        Game.Find("Walker").transform.position = player.transform.position;
+        Game.Run(1);
+        Assert.Equal((1, "colpo"), (health, AudioSource.played.Single()));
+        Game.Run(45);
+        Assert.Equal((1, "vita_mezza"), (health, hearts.state.name));
+        Game.Run(10);
+        Assert.Equal((0, "vita_vuota"), (health, hearts.state.name));
+    }
+
+    [Fact]
+    public void PotionHealsOnlyBelowMaxHealth()
+    {
+        KillWalker();
+        Game.Run(30);
+        var potion = Engine.All<Pozione>().First().gameObject;
+        Assert.Equal(2, health);
+        player.transform.position = potion.transform.position;
+        Game.Run(2);
+        Assert.True(potion);
+        player.GetComponent<Vita>().health = 1;
+        player.transform.position = new Vector3(16, 0.5f);
+        Game.Run(2);
+        player.transform.position = potion.transform.position;
+        Game.Run(2);
+        Assert.Equal((false, 2), ((bool)potion, health));
+    }
+
+    [Fact]
+    public void DeathFloatsTheWalkerWithoutItsCapsuleThenRemovesIt()
+    {
+        var dead = KillWalker();
+        Assert.Equal(("Death", 0f), (dead.GetComponent<Animator>().state.name, dead.GetComponent<Rigidbody2D>().gravityScale));
+        Assert.Equal((false, true), (dead.GetComponent<CapsuleCollider2D>().enabled, dead.GetComponent<CircleCollider2D>().enabled));
+        Assert.Contains("morte_nemico", AudioSource.played);
+        Game.Run(25);
+        Assert.False(dead);
+    }
+
+    [Fact]
+    public void FlyerDiesFallingAndDropsNoPotion()
+    {
+        Level();
+        flyer.GetComponent<EnemyTakeDamage>().TakeDamage(1);
+        flyer.GetComponent<EnemyTakeDamage>().TakeDamage(1);
+        Game.Run(1);
+        Assert.Equal((2f, 0f, 0), (flyer.GetComponent<Rigidbody2D>().gravityScale, flyer.GetComponent<EnemyMoving>().speed, Potions));
+    }
+
+    [Fact]
+    public void WalkerPatrolsTurnsAtTheLedgeAndShootsInRange()
+    {
+        Level();
+        Assert.Equal(-2, walker.GetComponent<Rigidbody2D>().velocity.x);
+        Game.Run(100);
+        Assert.Equal((2f, -1f), (walker.GetComponent<Rigidbody2D>().velocity.x, walker.transform.localScale.x));
+        player.transform.position = new Vector3(16, 0.5f);
+        Game.Run(30);
+        Assert.Equal(("Attacking", 1), (walker.GetComponent<Animator>().state.name, Engine.All<Bullet>().Count()));
+        walker.GetComponent<AudioSource>().isPlaying = true;
+        player.transform.position = new Vector3(0, 0.5f);
+        Game.Run(2);
+        Assert.Equal(("Patrol", false), (walker.GetComponent<Animator>().state.name, walker.GetComponent<AudioSource>().isPlaying));
+    }
+
+    [Fact]
+    public void BulletsPassEnemiesToHitThePlayerAndOnceDeflectedHitEnemies()
+    {
+        Level();
+        walker.transform.position = new Vector3(5, 0.5f);
+        var bullet = Shoot(5, 0.5f);
+        Game.Run(30);
+        Assert.Equal((false, 1, 4), ((bool)bullet, health, walker.GetComponent<EnemyTakeDamage>().health));
+        bullet = Shoot(1.5f, 0.5f);
+        Game.Run(1, KeyCode.Z);
+        Assert.Contains("attacco_vuoto", AudioSource.played);
+        Game.Run(30);
+        Assert.Equal((false, 2), ((bool)bullet, walker.GetComponent<EnemyTakeDamage>().health));
+    }
+
+    [Fact]
+    public void BulletsDieOnTheGroundAndOutOfView()
+    {
+        Level();
+        var bullet = Shoot(5, 3);
+        player.transform.position = new Vector3(-3, 0.5f);
+        Game.Run(40);
+        Assert.Equal((false, 2), ((bool)bullet, health));
+        bullet = Shoot(3, 0.5f);
+        player.transform.position = new Vector3(40, 0.5f);
+        Game.Run(1);
+        Assert.False(bullet);
+    }
+
+    [Fact]
+    public void GuideFacesThePlayerAndShowsItsHintInside()
+    {
+        Level();
+        var hint = Engine.All<TMPro.TextMeshProUGUI>().Single();
+        Assert.True(Game.Find("Guide").GetComponent<SpriteRenderer>().flipX);
+        player.transform.position = new Vector3(13, 0.5f);
+        Game.Run(1);
+        Assert.Equal((false, true), (Game.Find("Guide").GetComponent<SpriteRenderer>().flipX, hint.enabled));
+        Assert.StartsWith("Salta", hint.text);
+        player.transform.position = new Vector3(0, 0.5f);
+        Game.Run(1);
+        Assert.Equal((false, ""), (hint.enabled, hint.text));
+    }
+
+    [Fact]
+    public void BackgroundFollowsTheCameraByItsEffect()
+    {
+        Level();
+        Game.Run(40, KeyCode.RightArrow);
+        Assert.Equal(Camera.main.transform.position.x / 2, Game.Find("Background").transform.position.x, 0.2);
+    }
+
+    [Fact]
+    public void EscapePausesUntilTheResumeButton()
+    {
+        Level();
+        Game.Run(1, KeyCode.Escape);
+        Game.Run(1);
+        Game.Run(5, KeyCode.Escape, KeyCode.RightArrow);
+        Assert.Equal((0f, true, 0f), (Time.timeScale, Game.Find("PauseUI").activeSelf, player.transform.position.x));
+        Game.Click("SetGameResume");
+        Assert.Equal((1f, false), (Time.timeScale, Game.Find("PauseUI").activeSelf));
+    }
+
+    [Fact]
+    public void MenuButtonsSetOptionsLoadScenesAndQuit()
+    {
+        Game.Load("Menu");
+        Game.Click("SetVolume", "-20");
+        Game.Click("SetFullscreen", "true");
+        Assert.Equal((-20f, true), (Game.mixer.exposed["volume"], Screen.fullScreen));
+        Game.Click("ExitGame");
+        Assert.True(Application.quit);
+        Game.Click("ChangeLevel", "Scene_GameOver");
+        Game.Click("LoadLevelOnGameOver");
+        Assert.Equal("SampleScene", Engine.scene);
+        Game.Load("Menu");
+        Game.Click("LoadSceneMenu", "Intro");
+        Assert.Equal("Intro", Engine.scene);
+    }
+
+    [Fact]
+    public void LevelExitLoadsItsScene()
+    {
+        Level(50, 1);
+        Assert.Equal("Menu", Engine.scene);
+    }
+
+    [Fact]
+    public void IntroLoadsTheMenuWhenTheVideoEnds()
+    {
+        Game.Load("Intro");
+        Game.Run(95);
+        Assert.Equal("Intro", Engine.scene);
+        Game.Run(10);
+        Assert.Equal("Menu", Engine.scene);
     }
 }
