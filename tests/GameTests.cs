@@ -10,14 +10,16 @@ public class GameTests
     static GameObject walker => Game.Find("Walker");
     static GameObject flyer => Game.Find("Flyer");
     static int Potions => Engine.All<Pozione>().Count();
+    static int Hp(GameObject enemy) => enemy.GetComponent<EnemyTakeDamage>().health;
+    static string State(GameObject go) => go.GetComponent<Animator>().state.name;
+    static void Put(GameObject go, float x, float y = 0.5f) => go.transform.position = new Vector3(x, y);
 
-    static GameObject Level(float x = 0, float y = 0.5f)
+    static void Level(float x = 0, float y = 0.5f)
     {
         Game.Load("SampleScene");
         AudioSource.played.Clear();
-        player.transform.position = new Vector3(x, y);
+        Put(player, x, y);
         Game.Run(2);
-        return player;
     }
 
     /// <summary>Two swings, a cooldown apart, at the walker on its ledge.</summary>
@@ -25,7 +27,7 @@ public class GameTests
     {
         Level(20, 2.5f);
         Game.Run(1, KeyCode.Z);
-        Assert.Equal((2, "Attacking"), (walker.GetComponent<EnemyTakeDamage>().health, walker.GetComponent<Animator>().state.name));
+        Assert.Equal((2, "Attacking"), (Hp(walker), State(walker)));
         Game.Run(25);
         Game.Run(1, KeyCode.Z);
         Game.Run(1);
@@ -59,7 +61,6 @@ public class GameTests
     public void FlyerWaitsThenChasesOverTheWall()
     {
         Level();
-        var flyer = Game.Find("Flyer");
         Game.Run(100);
         Assert.Equal(-17, flyer.transform.position.x);
         Game.Run(30, KeyCode.LeftArrow);
@@ -103,9 +104,9 @@ public class GameTests
     public void SwordHitsKnocksBackAndWaitsForItsCooldown()
     {
         Level();
-        flyer.transform.position = new Vector3(1, 0.5f);
+        Put(flyer, 1);
         Game.Run(1, KeyCode.Z);
-        Assert.Equal((1, 1, true), (flyer.GetComponent<EnemyTakeDamage>().health, player.GetComponent<Cinemachine.CinemachineImpulseSource>().impulses, flyer.GetComponent<Rigidbody2D>().velocity.x > 5));
+        Assert.Equal((1, 1, true), (Hp(flyer), player.GetComponent<Cinemachine.CinemachineImpulseSource>().impulses, flyer.GetComponent<Rigidbody2D>().velocity.x > 5));
         Assert.Contains("attacco_spada", AudioSource.played);
         AudioSource.played.Clear();
         Game.Run(20, KeyCode.Z);
@@ -120,11 +121,11 @@ public class GameTests
         foreach (var (keys, trigger) in new[] { (new[] { KeyCode.UpArrow }, "is_attacking_up"), (new[] { KeyCode.DownArrow }, "is_attacking_down"), (new[] { KeyCode.RightArrow, KeyCode.UpArrow }, "is_attacking_hor") })
         {
             Level();
-            flyer.transform.position = new Vector3(0, 1.7f);
+            Put(flyer, 0, 1.7f);
             Game.Run(1, keys.Append(KeyCode.Z).ToArray());
             var animator = player.GetComponent<Animator>();
             Assert.Equal(new[] { trigger }, new[] { "is_attacking_up", "is_attacking_down", "is_attacking_hor" }.Where(animator.GetBool));
-            Assert.Equal(trigger == "is_attacking_up" ? 1 : 2, flyer.GetComponent<EnemyTakeDamage>().health);
+            Assert.Equal(trigger == "is_attacking_up" ? 1 : 2, Hp(flyer));
         }
     }
 
@@ -135,11 +136,11 @@ public class GameTests
         Game.Run(20, KeyCode.RightArrow);
         for (int lives = 1; lives >= 0; lives--)
         {
-            player.transform.position = new Vector3(8, 0.5f);
+            Put(player, 8);
             Game.Run(2);
             Assert.Equal((lives, 2f, true), (health, player.transform.position.x, AudioSource.played.Remove("morte")));
         }
-        player.transform.position = new Vector3(8, 0.5f);
+        Put(player, 8);
         Game.Run(1);
         Assert.Equal(("Scene_GameOver", false), (Engine.scene, AudioSource.played.Contains("morte")));
     }
@@ -149,7 +150,7 @@ public class GameTests
     {
         Level();
         var hearts = Game.Find("Hearts").GetComponent<Animator>();
-        Game.Find("Walker").transform.position = player.transform.position;
+        walker.transform.position = player.transform.position;
         Game.Run(1);
         Assert.Equal((1, "colpo"), (health, AudioSource.played.Single()));
         Game.Run(45);
@@ -169,7 +170,7 @@ public class GameTests
         Game.Run(2);
         Assert.True(potion);
         player.GetComponent<Vita>().health = 1;
-        player.transform.position = new Vector3(16, 0.5f);
+        Put(player, 16);
         Game.Run(2);
         player.transform.position = potion.transform.position;
         Game.Run(2);
@@ -180,7 +181,7 @@ public class GameTests
     public void DeathFloatsTheWalkerWithoutItsCapsuleThenRemovesIt()
     {
         var dead = KillWalker();
-        Assert.Equal(("Death", 0f), (dead.GetComponent<Animator>().state.name, dead.GetComponent<Rigidbody2D>().gravityScale));
+        Assert.Equal(("Death", 0f), (State(dead), dead.GetComponent<Rigidbody2D>().gravityScale));
         Assert.Equal((false, true), (dead.GetComponent<CapsuleCollider2D>().enabled, dead.GetComponent<CircleCollider2D>().enabled));
         Assert.Contains("morte_nemico", AudioSource.played);
         Game.Run(25);
@@ -204,28 +205,28 @@ public class GameTests
         Assert.Equal(-2, walker.GetComponent<Rigidbody2D>().velocity.x);
         Game.Run(100);
         Assert.Equal((2f, -1f), (walker.GetComponent<Rigidbody2D>().velocity.x, walker.transform.localScale.x));
-        player.transform.position = new Vector3(16, 0.5f);
+        Put(player, 16);
         Game.Run(30);
-        Assert.Equal(("Attacking", 1), (walker.GetComponent<Animator>().state.name, Engine.All<Bullet>().Count()));
+        Assert.Equal(("Attacking", 1), (State(walker), Engine.All<Bullet>().Count()));
         walker.GetComponent<AudioSource>().isPlaying = true;
-        player.transform.position = new Vector3(0, 0.5f);
+        Put(player, 0);
         Game.Run(2);
-        Assert.Equal(("Patrol", false), (walker.GetComponent<Animator>().state.name, walker.GetComponent<AudioSource>().isPlaying));
+        Assert.Equal(("Patrol", false), (State(walker), walker.GetComponent<AudioSource>().isPlaying));
     }
 
     [Fact]
     public void BulletsPassEnemiesToHitThePlayerAndOnceDeflectedHitEnemies()
     {
         Level();
-        walker.transform.position = new Vector3(5, 0.5f);
+        Put(walker, 5);
         var bullet = Shoot(5, 0.5f);
         Game.Run(30);
-        Assert.Equal((false, 1, 4), ((bool)bullet, health, walker.GetComponent<EnemyTakeDamage>().health));
+        Assert.Equal((false, 1, 4), ((bool)bullet, health, Hp(walker)));
         bullet = Shoot(1.5f, 0.5f);
         Game.Run(1, KeyCode.Z);
         Assert.Contains("attacco_vuoto", AudioSource.played);
         Game.Run(30);
-        Assert.Equal((false, 2), ((bool)bullet, walker.GetComponent<EnemyTakeDamage>().health));
+        Assert.Equal((false, 2), ((bool)bullet, Hp(walker)));
     }
 
     [Fact]
@@ -233,11 +234,11 @@ public class GameTests
     {
         Level();
         var bullet = Shoot(5, 3);
-        player.transform.position = new Vector3(-3, 0.5f);
+        Put(player, -3);
         Game.Run(40);
         Assert.Equal((false, 2), ((bool)bullet, health));
         bullet = Shoot(3, 0.5f);
-        player.transform.position = new Vector3(40, 0.5f);
+        Put(player, 40);
         Game.Run(1);
         Assert.False(bullet);
     }
@@ -248,11 +249,11 @@ public class GameTests
         Level();
         var hint = Engine.All<TMPro.TextMeshProUGUI>().Single();
         Assert.True(Game.Find("Guide").GetComponent<SpriteRenderer>().flipX);
-        player.transform.position = new Vector3(13, 0.5f);
+        Put(player, 13);
         Game.Run(1);
         Assert.Equal((false, true), (Game.Find("Guide").GetComponent<SpriteRenderer>().flipX, hint.enabled));
         Assert.StartsWith("Salta", hint.text);
-        player.transform.position = new Vector3(0, 0.5f);
+        Put(player, 0);
         Game.Run(1);
         Assert.Equal((false, ""), (hint.enabled, hint.text));
     }
