@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator, written from the scripts' own calls: parameters, and a controller that
-// the host defines in code (states, behaviours, clip length, animation events, transitions). Draws nothing.
+// the host defines in code (states, behaviours, clip length, animation events, transitions). No renderer
+// and no real physics engine.
 namespace UnityEngine;
 
 public struct AnimatorStateInfo { }

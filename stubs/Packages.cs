@@ -1,5 +1,5 @@
 // Stand-in for Unity's scene manager, audio mixer and video player, and for the TextMeshPro and
-// Cinemachine packages, written from the scripts' own calls. Nothing is drawn, heard or filmed.
+// Cinemachine packages, written from the scripts' own calls. No renderer and no real physics engine.
 using UnityEngine;
 
 namespace UnityEngine.SceneManagement

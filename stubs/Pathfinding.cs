@@ -15,7 +15,7 @@ public delegate void OnPathDelegate(Path p);
 public class Seeker : Behaviour
 {
     /// <summary>How far around start and end the search may go, in cells.</summary>
-    public int margin = 10;
+    const int margin = 10;
 
     /// <summary>A search runs within StartPath and is over when it returns.</summary>
     public bool IsDone() => true;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics, written from the scripts' own calls: axis-aligned boxes, gravity,
-// blocking by static solids, triggers, raycasts and circle overlaps. No real physics engine.
+// blocking by static solids, triggers, raycasts and circle overlaps. No renderer and no real physics engine.
 namespace UnityEngine;
 
 public class Rigidbody2D : Component

@@ -172,14 +172,16 @@ public static class Engine
     /// <summary>Calls the named method, found by exact name, on the object's enabled behaviours.</summary>
     public static void Send(GameObject go, string message, params object[] args)
     {
-        if (!go.activeInHierarchy)
-            return;
-        foreach (var b in go.components.OfType<Behaviour>().ToList())
-        {
-            var m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (b.enabled && m != null)
-                m.Invoke(b, m.GetParameters().Length == 0 ? null : args);
-        }
+        if (go.activeInHierarchy)
+            foreach (var b in go.components.OfType<Behaviour>().ToList())
+                Call(b, message, args);
+    }
+
+    static void Call(Behaviour b, string message, params object[] args)
+    {
+        var m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (b.enabled && m != null)
+            m.Invoke(b, m.GetParameters().Length == 0 ? null : args);
     }
 
     static void Broadcast(string message)
@@ -193,7 +195,7 @@ public static class Engine
         foreach (var b in All<Behaviour>().Where(b => b.enabled && !b.started))
         {
             b.started = true;
-            Send(b.gameObject, "Start");
+            Call(b, "Start");
         }
         if (Time.timeScale > 0)
         {
@@ -206,7 +208,7 @@ public static class Engine
         foreach (var t in timers.ToList())
         {
             for (t.left -= Time.deltaTime; t.owner && t.left <= 0; t.left += t.rate)
-                Send(t.owner.gameObject, t.method);
+                Call(t.owner, t.method);
         }
         foreach (var a in All<Animator>().Where(a => a.enabled))
             a.Tick(Time.deltaTime);
