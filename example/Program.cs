@@ -4,13 +4,9 @@ using UnityEngine;
 // typed input at a time, and prints what a player would see after each.
 Game.Load(args.Length > 0 ? args[0] : "Intro");
 Console.WriteLine(Game.Status());
-for (string line; (line = Console.ReadLine()) != null;)
+for (string line; !Application.quit && (line = Console.ReadLine()) != null;)
 {
     Game.Play(line);
     Console.WriteLine(Game.Status());
-    if (Application.quit)
-    {
-        Console.WriteLine("The game quits.");
-        return;
-    }
 }
+Console.WriteLine("The game quits.");
