@@ -119,8 +119,9 @@ public static class Physics2D
                     rb.velocity.x = 0;
                 else
                 {
+                    float grip = rb.friction * 9.81f * rb.gravityScale * dt;
                     if (rb.velocity.y < 0)
-                        rb.velocity.x -= Math.Clamp(rb.velocity.x, -rb.friction * 9.81f * rb.gravityScale * dt, rb.friction * 9.81f * rb.gravityScale * dt);
+                        rb.velocity.x -= Math.Clamp(rb.velocity.x, -grip, grip);
                     rb.velocity.y = 0;
                 }
             }
@@ -132,15 +133,16 @@ public static class Physics2D
             foreach (var b in all)
                 if (a.id < b.id && (a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.Overlaps(b))
                     now.Add((a, b));
+        var before = contacts;
+        contacts = new(now);
         foreach (var (a, b) in now)
         {
-            if (!contacts.Contains((a, b)))
+            if (!before.Contains((a, b)))
                 Pair(a, b, "OnTriggerEnter2D");
             Pair(a, b, "OnTriggerStay2D");
         }
-        foreach (var (a, b) in contacts.Where(p => !now.Contains(p)))
+        foreach (var (a, b) in before.Where(p => !contacts.Contains(p)))
             Pair(a, b, "OnTriggerExit2D");
-        contacts = new(now);
     }
 
     static void Pair(Collider2D a, Collider2D b, string message)
