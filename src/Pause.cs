@@ -8,9 +8,8 @@ public class Pause : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Escape is ignored while timeScale is 0, so other code that freezes time blocks the
-        // toggle.
-        if (Input.GetKeyDown(KeyCode.Escape) && Time.timeScale != 0)
+        // Escape is ignored while other code has frozen time, but still resumes this pause.
+        if (Input.GetKeyDown(KeyCode.Escape) && (game_pause || Time.timeScale != 0))
         {
             game_pause = !game_pause;
             pauseUI.SetActive(game_pause);

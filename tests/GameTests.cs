@@ -267,13 +267,17 @@ public class GameTests
     }
 
     [Fact]
-    public void EscapePausesUntilTheResumeButton()
+    public void EscapeOrTheResumeButtonEndsThePause()
     {
         Level();
         Game.Run(1, KeyCode.Escape);
-        Game.Run(1);
-        Game.Run(5, KeyCode.Escape, KeyCode.RightArrow);
+        Game.Run(5, KeyCode.RightArrow);
         Assert.Equal((0f, true, 0f), (Time.timeScale, Game.Find("PauseUI").activeSelf, player.transform.position.x));
+        Game.Run(1, KeyCode.Escape);
+        Assert.Equal((1f, false), (Time.timeScale, Game.Find("PauseUI").activeSelf));
+        Game.Run(1);
+        Game.Run(1, KeyCode.Escape);
+        Assert.True(Game.Find("PauseUI").activeSelf);
         Game.Click("SetGameResume");
         Assert.Equal((1f, false), (Time.timeScale, Game.Find("PauseUI").activeSelf));
     }
