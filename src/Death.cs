@@ -6,11 +6,11 @@ using UnityEngine;
 /// </summary>
 public class Death : StateMachineBehaviour
 {
-    private AudioClip temp;
+    private AudioClip death_clip;
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        temp = animator.GetComponent<EnemyTakeDamage>().death;
-        animator.GetComponent<EnemyTakeDamage>().PlaySound(temp);
+        death_clip = animator.GetComponent<EnemyTakeDamage>().death;
+        animator.GetComponent<EnemyTakeDamage>().PlaySound(death_clip);
 
         // "Enemy" objects keep floating where they died; others stop their path movement and fall.
         if (animator.CompareTag("Enemy"))
@@ -21,14 +21,14 @@ public class Death : StateMachineBehaviour
             animator.GetComponent<Rigidbody2D>().gravityScale = 2;
 
         }
-        CapsuleCollider2D capcol = animator.GetComponent<CapsuleCollider2D>();
-        CircleCollider2D cirden = animator.GetComponent<CircleCollider2D>();
+        CapsuleCollider2D capsule = animator.GetComponent<CapsuleCollider2D>();
+        CircleCollider2D circle = animator.GetComponent<CircleCollider2D>();
 
         // Only one collider is disabled; a capsule collider takes priority over a circle one.
-        if (capcol)
-            capcol.enabled = false;
-        else if (cirden)
-            cirden.enabled = false;
+        if (capsule)
+            capsule.enabled = false;
+        else if (circle)
+            circle.enabled = false;
     }
 
     /// <summary>
