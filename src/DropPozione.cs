@@ -9,7 +9,7 @@ public class DropPozione : MonoBehaviour
 
     public void Drop()
     {
-        GameObject Temp = Instantiate(pozione);
-        Temp.transform.position = transform.position;
+        GameObject potion = Instantiate(pozione);
+        potion.transform.position = transform.position;
     }
 }

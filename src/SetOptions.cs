@@ -15,9 +15,9 @@ public class SetOptions : MonoBehaviour
 
     }
 
-    public void SetFullscreen(bool temp)
+    public void SetFullscreen(bool fullscreen)
     {
-        Screen.fullScreen = temp;
+        Screen.fullScreen = fullscreen;
     }
 
 }
