@@ -8,7 +8,7 @@ public class Bullet : MonoBehaviour
 {
     Transform player;
     Rigidbody2D rb;
-    Vector2 final_position;
+    Vector2 travel_vector;
     float speed = 100;
     bool can_hit_enemy = false;
 
@@ -17,10 +17,10 @@ public class Bullet : MonoBehaviour
     {
         player = GameObject.FindGameObjectWithTag("Player").transform;
         // This is an offset, not a unit vector, so a player farther away gives a faster shot.
-        final_position = player.position - transform.position;
+        travel_vector = player.position - transform.position;
 
         rb = GetComponent<Rigidbody2D>();
-        float angle = Mathf.Atan2(final_position.y, final_position.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(travel_vector.y, travel_vector.x) * Mathf.Rad2Deg;
         transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
     }
 
@@ -29,8 +29,8 @@ public class Bullet : MonoBehaviour
     {
         // Velocity is offset times speed times fixedDeltaTime. With the default 0.02s step and an
         // offset of (5,0), that is (10,0).
-        rb.velocity = new Vector2(final_position.x * speed * Time.fixedDeltaTime,
-            final_position.y * speed * Time.fixedDeltaTime);
+        rb.velocity = new Vector2(travel_vector.x * speed * Time.fixedDeltaTime,
+            travel_vector.y * speed * Time.fixedDeltaTime);
     }
 
     /// <summary>
@@ -40,8 +40,8 @@ public class Bullet : MonoBehaviour
     public void ChangeDirection(Vector2 direction, float speed)
     {
         can_hit_enemy = true;
-        final_position = direction * speed;
-        float angle = Mathf.Atan2(final_position.y, final_position.x) * Mathf.Rad2Deg;
+        travel_vector = direction * speed;
+        float angle = Mathf.Atan2(travel_vector.y, travel_vector.x) * Mathf.Rad2Deg;
         transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
     }
 

@@ -11,7 +11,7 @@ public class Patrol : StateMachineBehaviour
     Transform player;
     Rigidbody2D rb;
     public LayerMask ground;
-    Transform offset;
+    Transform ledge_check;
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
@@ -19,7 +19,7 @@ public class Patrol : StateMachineBehaviour
         rb = animator.GetComponent<Rigidbody2D>();
         // The first child marks where the ledge check ray starts, so it should sit ahead of the
         // feet.
-        offset = animator.transform.GetChild(0);
+        ledge_check = animator.transform.GetChild(0);
 
     }
 
@@ -27,7 +27,7 @@ public class Patrol : StateMachineBehaviour
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         // A 1-unit ray down from the child; no ground hit means a ledge, so the walker turns.
-        RaycastHit2D hit = Physics2D.Raycast(offset.position, Vector2.down, 1, ground);
+        RaycastHit2D hit = Physics2D.Raycast(ledge_check.position, Vector2.down, 1, ground);
         rb.velocity = new Vector2(direction * speed, rb.velocity.y);
 
 
