@@ -23,7 +23,7 @@ public class Movement : MonoBehaviour
     public Transform attack_position_hor;
     public Transform attack_position_up;
     public Transform attack_position_down;
-    RaycastHit2D[] hit = new RaycastHit2D[3];
+    RaycastHit2D[] wall_hit = new RaycastHit2D[3];
     public LayerMask ground;
     public LayerMask enemy_layer;
     public Animator animator;
@@ -60,16 +60,16 @@ public class Movement : MonoBehaviour
 
         // Three forward rays spaced by offset at heights offset and 2*offset. The last one uses a
         // fixed -0.07 and sits 0.21 below the pivot.
-        for (int i = 0; i < hit.Length; i++)
+        for (int i = 0; i < wall_hit.Length; i++)
         {
             float tempOffset = offset;
             // The last ray is placed low to catch short obstacles near the feet.
-            if (i == hit.Length - 1)
+            if (i == wall_hit.Length - 1)
                 tempOffset = -0.07f;
 
             RayHeadPosition = new Vector2(transform.position.x, transform.position.y + tempOffset * (i + 1));
             //creo raggi per capire se è presente il muro di fianco
-            hit[i] = Physics2D.Raycast(RayHeadPosition, transform.right * transform.localScale.x, 1f, ground);
+            wall_hit[i] = Physics2D.Raycast(RayHeadPosition, transform.right * transform.localScale.x, 1f, ground);
             Debug.DrawRay(RayHeadPosition, transform.right * transform.localScale.x, Color.green);
         }
 
@@ -148,7 +148,7 @@ public class Movement : MonoBehaviour
 
         // Horizontal velocity is only set when none of the wall rays hit, so the player does not
         // stick to walls; otherwise the previous x velocity is kept.
-        if (hit[0].collider == null && hit[1].collider == null && hit[2].collider == null)
+        if (wall_hit[0].collider == null && wall_hit[1].collider == null && wall_hit[2].collider == null)
             rb.velocity = new Vector2(moveInput * speed, rb.velocity.y);
     }
 
@@ -178,7 +178,6 @@ public class Movement : MonoBehaviour
 
         }
 
-        // This local array hides the field named hit; the wall rays are left untouched.
         Collider2D[] hit = Physics2D.OverlapCircleAll(final_position, attack_radius);
 
         foreach (var h in hit)
