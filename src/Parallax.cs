@@ -9,7 +9,6 @@ public class Parallax : MonoBehaviour
     private float startpos;
     public GameObject cam;
     public float parallaxEffect;
-    Vector3 temp;
 
     // Start is called before the first frame update
     void Start()
@@ -24,7 +23,6 @@ public class Parallax : MonoBehaviour
         float dist = (cam.transform.position.x * parallaxEffect);
 
         // Covers half the remaining distance each frame, so it lags depending on frame rate.
-        temp = Vector3.Lerp(transform.position, new Vector3(startpos + dist, transform.position.y, transform.position.z), 0.5f);
-        transform.position = temp;
+        transform.position = Vector3.Lerp(transform.position, new Vector3(startpos + dist, transform.position.y, transform.position.z), 0.5f);
     }
 }
