@@ -14,7 +14,7 @@ public class Guida : MonoBehaviour
     {
         if (collision.CompareTag("Player"))
         {
-            testo.GetComponent<TextMeshProUGUI>().text = consiglio;
+            testo.text = consiglio;
             testo.enabled = true;
 
 
@@ -25,7 +25,7 @@ public class Guida : MonoBehaviour
     {
         if (collision.CompareTag("Player"))
         {
-            testo.GetComponent<TextMeshProUGUI>().text = "";
+            testo.text = "";
             testo.enabled = false;
         }
     }
