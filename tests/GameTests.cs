@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Each job of the game, played through the example's scenes.</summary>
+/// <summary>Each part of the game, played through the example's scenes.</summary>
 public class GameTests
 {
     static GameObject player => GameObject.FindGameObjectWithTag("Player");
